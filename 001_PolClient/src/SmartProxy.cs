@@ -48,7 +48,7 @@ namespace PolClient {
 		}	
 		
 		private Candidate[] GetCandidate(string repositoryURL, string wsArchive, string wsName) {
-			string pathInfo = request.ServerVariables["PATH_INFO"];
+			string pathInfo = request.ServerVariables["SCRIPT_NAME"];
 			string host = request.ServerVariables["HTTP_HOST"];
 			string port = request.ServerVariables["SERVER_PORT"];
 		

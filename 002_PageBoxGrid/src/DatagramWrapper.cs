@@ -2,6 +2,7 @@ using System;
 
 namespace PageBoxGrid
 {
+	[Serializable]
 	public class DatagramWrapper
 	{
 		public Object o = null;

@@ -4,6 +4,7 @@ using System.Net;
 
 namespace PageBoxGrid
 {
+	[Serializable]
 	public class GridCommand
 	{
 		public Command cmd;
@@ -28,12 +29,12 @@ namespace PageBoxGrid
 		}
 
 		public bool Matches(GridEntry ge) {
-			return UDPAddress.Equals(ge.UDPAddress) &&
-			addr.Equals(ge.addr) &&
+			return Object.Equals(UDPAddress, ge.UDPAddress) &&
+			Object.Equals(addr, ge.addr) &&
 			UDPPort==ge.UDPPort &&
-			mailAddress.Equals(ge.mailAddress) &&
+			Object.Equals(mailAddress, ge.mailAddress) &&
 			gridNb==ge.gridNb &&
-			activeNamingUrl.Equals(ge.activeNamingUrl);
+			Object.Equals(activeNamingUrl, ge.activeNamingUrl);
 		}
 
 		public void Update(Grid grid) {
@@ -43,10 +44,14 @@ namespace PageBoxGrid
 					case Command.Add:
 						if(mailAddress!=null) {
 							al=(ArrayList) grid.mailDests[mailAddress];
+							if(al==null)
+								grid.mailDests[mailAddress]=al=new ArrayList();
 							al.Add(gridNb);
 						}
 						if(UDPAddress!=null && UDPPort!=0) {
 							al=(ArrayList) grid.UDPDests[new IPEndPoint(addr, UDPPort)];
+							if(al==null)
+								grid.UDPDests[new IPEndPoint(addr, UDPPort)]=al=new ArrayList();
 							al.Add(gridNb);
 						}
 						al=new ArrayList(grid.destinations);

@@ -6,6 +6,7 @@ namespace PageBoxGrid
 	/// <summary>
 	/// Like DatagramWrapper but has no target grid number and carries the sender address and port.
 	/// </summary>
+	[Serializable]
 	public class MulticastWrapper
 	{
 		public Object o = null;

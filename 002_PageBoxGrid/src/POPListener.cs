@@ -167,8 +167,7 @@ namespace PageBoxGrid
 
 		private void QueueMessage(StringBuilder body, string mailFrom) {
 			BinaryFormatter b = new BinaryFormatter();
-			ASCIIEncoding a = new ASCIIEncoding();
-			MemoryStream m=new MemoryStream(a.GetBytes(body.ToString()));
+			MemoryStream m=new MemoryStream(Convert.FromBase64String(body.ToString()));
 			DatagramWrapper[] wrapper=(DatagramWrapper[]) b.Deserialize(m);
 			for(int i=0; i<wrapper.Length; i++) {
 				if(wrapper[i].o is GridCommand) {
@@ -179,7 +178,7 @@ namespace PageBoxGrid
 						grid=(GridQueue) it.Value;
 						cmd.Update(grid.client);
 					}
-					break;
+					continue;
 				} else {
 					GridQueue client;
 					lock(this) {

@@ -1,0 +1,9 @@
+namespace PolClient
+{
+	public partial class WebForm1
+	{
+		private void InitializeComponent()
+		{
+		}
+	}
+}
