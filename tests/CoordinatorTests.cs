@@ -64,6 +64,18 @@ public class CoordinatorTests
 	}
 
 	[Fact]
+	public void ExpiredSubscriberIsNeitherPreparedNorCommitted()
+	{
+		ArrayList calls=new ArrayList();
+		TransactionCoordinator.Subscribe("commit", "tc5", "A", new Sub(calls, "A"), 1);
+		Hashtable resp=new Hashtable();
+		Assert.True(TransactionCoordinator.Commit("commit", "tc5", null, ref resp, null));
+		System.Threading.Thread.Sleep(1100);
+		Assert.True(TransactionCoordinator.Commit("commit", "tc5", null, ref resp, null));
+		Assert.Equal(new ArrayList(new string[] { "Prepare A", "Commit A" }), calls);
+	}
+
+	[Fact]
 	public void FailedOrThrowingPrepareStopsTheCommit()
 	{
 		ArrayList calls=new ArrayList();

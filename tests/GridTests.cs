@@ -61,6 +61,9 @@ public class GridTests
 		UDPListener listener=new UDPListener("127.0.0.1", 9310, new Log(Path.GetTempFileName()), grid);
 		Start(new ThreadStart(listener.ThreadRun));
 		UdpClient peer=new UdpClient(new IPEndPoint(IPAddress.Parse("127.0.0.1"), 9311));
+		// A type that is not the grid's and a grid number that has no client are dropped.
+		Send(peer, 9310, new ArrayList(), 3, grid.ge.gridNb);
+		Send(peer, 9310, "lost", 3, 99);
 		Send(peer, 9310, "hello", 3, grid.ge.gridNb);
 		UDPMessage msg=null;
 		Assert.True(Until(() => (msg=listener.Receive(grid.ge.gridNb))!=null));
@@ -117,6 +120,8 @@ public class GridTests
 		Start(new ThreadStart(listener.ThreadRun));
 		UdpClient peer=new UdpClient(new IPEndPoint(IPAddress.Parse("127.0.0.1"), 9331));
 		peer.Client.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, IPAddress.Parse("127.0.0.1").GetAddressBytes());
+		byte[] refused=Serialize(new MulticastWrapper(new ArrayList(), 4, IPAddress.Parse("127.0.0.1"), 9331));
+		peer.Send(refused, refused.Length, new IPEndPoint(IPAddress.Parse("239.1.2.3"), 9330));
 		byte[] b=Serialize(new MulticastWrapper("to all", 4, IPAddress.Parse("127.0.0.1"), 9331));
 		peer.Send(b, b.Length, new IPEndPoint(IPAddress.Parse("239.1.2.3"), 9330));
 		UDPMessage msg=null;

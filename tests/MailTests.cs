@@ -33,13 +33,15 @@ public class MailTests
 	[Fact]
 	public void POPListenerQueuesGridMailsAndDeletesAll()
 	{
-		Grid grid=new Grid("127.0.0.1", 9340, "grid@localhost", null, null);
+		Grid grid=new Grid(null, 0, "grid@localhost", null, null);
 		GridEntry peer=new GridEntry("127.0.0.1", 9342, "peer@localhost", 2, null, null);
 		byte[] b=GridTests.Serialize(new DatagramWrapper[] {
 			new DatagramWrapper(new GridCommand(peer, Command.Add), 2, -2),
 			new DatagramWrapper("by mail", 2, grid.ge.gridNb) });
 		Deliver("1.other", "Other", Convert.ToBase64String(b, Base64FormattingOptions.InsertLineBreaks));
 		Deliver("2.grid", "PageBoxGrid", Convert.ToBase64String(b, Base64FormattingOptions.InsertLineBreaks));
+		byte[] refused=GridTests.Serialize(new DatagramWrapper[] { new DatagramWrapper(new System.Collections.ArrayList(), 2, grid.ge.gridNb) });
+		Deliver("3.refused", "PageBoxGrid", Convert.ToBase64String(refused, Base64FormattingOptions.InsertLineBreaks));
 		POPListener listener=new POPListener("127.0.0.1", "grid", "secret", new Log(Path.GetTempFileName()), 0.01, grid);
 		GridTests.Start(new ThreadStart(listener.ThreadRun));
 		SMTPMessage msg=null;

@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Net;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Soap;
 using System.Text;
+using System.Web;
 using PolClient;
 using Xunit;
 
@@ -39,6 +41,35 @@ public class PolClientTests
 	public void PolarisKeyRefusesATypeFromAnotherAssembly()
 	{
 		Assert.Throws<SerializationException>(() => new PolarisKey(Soap(new ForeignKR()), "host/Deploy.asmx", "Polaris.dll", "ShoppingOrder"));
+	}
+
+	// A request for the page that came in on this server's port with the given Host header.
+	class PageRequest : System.Web.Hosting.SimpleWorkerRequest
+	{
+		string host;
+		int port;
+		public PageRequest(string host, int port) : base("/PolClient", Path.GetTempPath(), "WebForm1.aspx", "", TextWriter.Null) { this.host=host; this.port=port; }
+		public override string GetKnownRequestHeader(int index) { return index==HeaderHost ? host : null; }
+		public override string GetLocalAddress() { return "127.0.0.1"; }
+		public override int GetLocalPort() { return port; }
+	}
+
+	static HttpRequest Request(string host, int port)
+	{
+		return new HttpContext(new PageRequest(host, port)).Request;
+	}
+
+	// start.sh registers Polaris.dll/ShoppingOrder for users 0 to 500 in Paris with the running naming service.
+	[Fact]
+	public void SmartProxyAsksThisServersNamingServiceForTheKeyRange()
+	{
+		SmartProxy proxy=new SmartProxy("repository", "Polaris.dll", "ShoppingOrder", Request("elsewhere.invalid", 80));
+		Assert.Equal("http://127.0.0.1/Polaris/ShoppingOrder.asmx", proxy.GetUrl(0, "Paris"));
+		Assert.NotNull(proxy.GetUrl(500, "Paris"));
+		Assert.Null(proxy.GetUrl(501, "Paris"));
+		Assert.Null(proxy.GetUrl(100, "London"));
+		Exception e=Assert.Throws<Exception>(() => new SmartProxy("repository", "Down.dll", "ShoppingOrder", Request("127.0.0.1", 9)));
+		Assert.IsType<WebException>(e.InnerException);
 	}
 
 	[Fact]

@@ -258,6 +258,9 @@ namespace PolClient {
 			} catch (FormatException) {
 				labStatus.Text = "Set the quantity";
 				return;
+			} catch (OverflowException) {
+				labStatus.Text = "Set the quantity";
+				return;
 			}
 			labStatus.Text = "";
 			Heap.Put(ID, Session.SessionID, table);

@@ -38,7 +38,7 @@ namespace PolClient {
 			while(polIe.MoveNext()) {
 				PolarisKey pol = (PolarisKey)polIe.Current;
 				if (!pol.location.Equals(location)) continue;
-				if (pol.userLow<userNb && pol.userHigh>userNb) res.Add(pol.url);
+				if (pol.userLow<=userNb && pol.userHigh>=userNb) res.Add(pol.url);
 			}
 
 			if (res.Count == 0) return null;
@@ -49,7 +49,7 @@ namespace PolClient {
 		
 		private Candidate[] GetCandidate(string repositoryURL, string wsArchive, string wsName) {
 			string pathInfo = request.ServerVariables["SCRIPT_NAME"];
-			string host = request.ServerVariables["HTTP_HOST"];
+			string host = request.ServerVariables["LOCAL_ADDR"];
 			string port = request.ServerVariables["SERVER_PORT"];
 		
 			int pos = pathInfo.LastIndexOf("/");
@@ -66,9 +66,9 @@ namespace PolClient {
 			try {
 				asar.Discover();
 			    return asar.GetCandidate(repositoryURL, wsArchive, wsName);
-			} catch (Exception) {
-				// no active naming available
-				return null;
+			} catch (Exception e) {
+				// no active naming available: the caller reports why
+				throw new Exception("No active naming available at " + url + ": " + e.Message, e);
 			}
 		}
 	} // end of SmartProxy

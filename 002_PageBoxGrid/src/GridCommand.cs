@@ -60,11 +60,13 @@ namespace PageBoxGrid
 					case Command.Remove:
 						if(mailAddress!=null) {
 							al=(ArrayList) grid.mailDests[mailAddress];
-							al.Remove(gridNb);
+							if(al!=null)
+								al.Remove(gridNb);
 						}
 						if(UDPAddress!=null && UDPPort!=0) {
 							al=(ArrayList) grid.UDPDests[new IPEndPoint(addr, UDPPort)];
-							al.Remove(gridNb);
+							if(al!=null)
+								al.Remove(gridNb);
 						}
 						al=new ArrayList();
 						for(int i=0; i<grid.destinations.Length; i++) {

@@ -70,8 +70,10 @@ namespace PageBoxGrid
 		public GridEntry(string UDPAddress, int UDPPort, string mailAddress, int gridNb, string activeNamingUrl, string parm)
 		{
 			this.UDPAddress=UDPAddress;
-			IPHostEntry dns=Dns.GetHostByName(UDPAddress);
-			this.addr=dns.AddressList[0];
+			if(UDPAddress!=null) {
+				IPHostEntry dns=Dns.GetHostByName(UDPAddress);
+				this.addr=dns.AddressList[0];
+			}
 			this.UDPPort=UDPPort;
 			this.mailAddress=mailAddress;
 			this.gridNb=gridNb;

@@ -52,8 +52,15 @@ namespace PageBoxGrid
 
 		private void QueueMessage(byte[] buf) {
 			BinaryFormatter b = new BinaryFormatter();
+			b.Binder=new GridBinder();
 			MemoryStream m=new MemoryStream(buf);
-			MulticastWrapper wrapper = (MulticastWrapper) b.Deserialize(m);
+			MulticastWrapper wrapper;
+			try {
+				wrapper = (MulticastWrapper) b.Deserialize(m);
+			} catch(System.Exception e) {
+				log.write("MulticastListener.QueueMessage "+e.Message);
+				return;
+			}
 			if(wrapper.o is GridCommand) {
 				GridCommand cmd=(GridCommand) wrapper.o;
 				IDictionaryEnumerator it=clients.GetEnumerator();

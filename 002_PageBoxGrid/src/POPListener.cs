@@ -68,7 +68,7 @@ namespace PageBoxGrid
 				byte[] outb=Encoding.ASCII.GetBytes(cmd.ToCharArray());
 				ns.Write(outb, 0, outb.Length);
 				string res=sr.ReadLine();
-				if(!res.StartsWith("+OK")) {
+				if(res==null || !res.StartsWith("+OK")) {
 					log.write("POPListener.Connect "+res);
 					ns.Close();
 					return false;
@@ -77,7 +77,7 @@ namespace PageBoxGrid
 				outb=Encoding.ASCII.GetBytes(cmd.ToCharArray());
 				ns.Write(outb, 0, outb.Length);
 				res=sr.ReadLine();
-				if(!res.StartsWith("+OK")) {
+				if(res==null || !res.StartsWith("+OK")) {
 					log.write("POPListener.Connect "+res);
 					ns.Close();
 					return false;
@@ -167,8 +167,15 @@ namespace PageBoxGrid
 
 		private void QueueMessage(StringBuilder body, string mailFrom) {
 			BinaryFormatter b = new BinaryFormatter();
-			MemoryStream m=new MemoryStream(Convert.FromBase64String(body.ToString()));
-			DatagramWrapper[] wrapper=(DatagramWrapper[]) b.Deserialize(m);
+			b.Binder=new GridBinder();
+			DatagramWrapper[] wrapper;
+			try {
+				MemoryStream m=new MemoryStream(Convert.FromBase64String(body.ToString()));
+				wrapper=(DatagramWrapper[]) b.Deserialize(m);
+			} catch(Exception e) {
+				log.write("POPListener.QueueMessage "+e.Message);
+				return;
+			}
 			for(int i=0; i<wrapper.Length; i++) {
 				if(wrapper[i].o is GridCommand) {
 					GridCommand cmd=(GridCommand) wrapper[i].o;
@@ -184,7 +191,8 @@ namespace PageBoxGrid
 					lock(this) {
 						if(wrapper[i].gridNb!=-2) {
 							client=(GridQueue) clients[wrapper[i].gridNb];
-							client.Enqueue(wrapper[i].o, mailFrom, wrapper[i].gridNbFrom);
+							if(client!=null)
+								client.Enqueue(wrapper[i].o, mailFrom, wrapper[i].gridNbFrom);
 						} else {
 							IDictionaryEnumerator it=clients.GetEnumerator();
 							while(it.MoveNext()) {

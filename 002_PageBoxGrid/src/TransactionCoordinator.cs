@@ -59,9 +59,10 @@ namespace PageBoxGrid
 				IDictionaryEnumerator it=k.GetEnumerator();
 				// First we call Prepare
 				bool RetVal=true;
+				DateTime now=DateTime.Now;
 				while(it.MoveNext()) {
 					TranSub t=(TranSub) it.Value;
-					if(t.timeout==0 || t.dt==DateTime.MinValue || t.dt>DateTime.Now) {
+					if(t.timeout==0 || t.dt==DateTime.MinValue || t.dt>now) {
 						try {
 							object o=null;
 							if(!t.trans.Prepare(sourceID, req, ref o, request)) {
@@ -84,10 +85,12 @@ namespace PageBoxGrid
 				}
 				if(!RetVal)
 					return false;
-				//Then we call Commit
+				//Then we call Commit on those that were prepared
 				it.Reset();
 				while(it.MoveNext()) {
 					TranSub t=(TranSub) it.Value;
+					if(t.timeout!=0 && t.dt<=now)
+						continue;
 					try {
 						object o=null;
 						if(!t.trans.Commit(sourceID, req, ref o, request)) {

@@ -84,8 +84,15 @@ namespace PageBoxGrid
 
 		private void QueueMessage(IPAddress remoteAddr, int remotePort, byte[] buf) {
 			BinaryFormatter b = new BinaryFormatter();
+			b.Binder=new GridBinder();
 			MemoryStream m=new MemoryStream(buf);
-			DatagramWrapper[] wrapper = (DatagramWrapper[]) b.Deserialize(m);
+			DatagramWrapper[] wrapper;
+			try {
+				wrapper = (DatagramWrapper[]) b.Deserialize(m);
+			} catch(Exception e) {
+				log.write("UDPListener.QueueMessage "+e.Message);
+				return;
+			}
 			for(int i=0; i<wrapper.Length; i++) {
 				if(wrapper[i].o is GridCommand) {
 					GridCommand cmd=(GridCommand) wrapper[i].o;
@@ -101,7 +108,8 @@ namespace PageBoxGrid
 				lock(this) {
 					if(wrapper[i].gridNb!=-2) {
 						client=(UDPQueue) clients[wrapper[i].gridNb];
-						client.Enqueue(wrapper[i].o, remoteAddr, remotePort, wrapper[i].gridNbFrom);
+						if(client!=null)
+							client.Enqueue(wrapper[i].o, remoteAddr, remotePort, wrapper[i].gridNbFrom);
 					} else {
 						IDictionaryEnumerator it=clients.GetEnumerator();
 						while(it.MoveNext()) {
