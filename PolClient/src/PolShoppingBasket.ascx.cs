@@ -213,7 +213,7 @@ namespace PolClient {
 					dgShopping.DataSource = new ArrayList();
 					dgShopping.DataBind();
 				}
-				TransactionCoordinator.Subscribe(sourceID, Session.SessionID, ID, (PageBoxGrid.Transaction)this, timeout);
+				TransactionCoordinator.Subscribe(sourceID, Session.SessionID, ID, this, timeout);
 			} else {
 				if (Heap.Get(ID, Session.SessionID) == null) {
 					if (minWidth != null) ShoppingPanel.Width = Unit.Pixel(Convert.ToInt16(minWidth));
